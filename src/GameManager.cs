@@ -144,7 +144,7 @@ public class GameManager : MSingleton<GameManager>
         // Score and height are kept so a revive continues the same run.
         windFxMainModule.simulationSpeed = 0.15f;
         this.progressionManager.PauseProgression();
-        this.ui.OnKilled (false);
+        this.ui.OnKilled (!wasReviveUsedInThisSession);
         this.obstacleManager.OnGameOver();
     }
 

@@ -2,6 +2,7 @@ using UnityEngine;
 
 public enum E_SFX_Single
 {
+    None = 0,
     Tap = 1,
     Jump = 2,
     JumpDone = 3,
@@ -13,11 +14,13 @@ public enum E_SFX_Single
 
 public enum E_SFX_Seqence
 {
+    none = 0,
     Run = 1
 }
 
 public enum E_SfxRandomType
 {
+    none = 0,
     Eat = 1, 
     Eat2 = 2
 }
