@@ -25,7 +25,8 @@ namespace Lean.Touch
 
         public Vector2 GetSnapshotScreenDelta(float deltaTime)
         {
-            float since = Time.realtimeSinceStartup - deltaTime;
+            // The small margin keeps a snapshot taken exactly deltaTime ago despite float rounding of the clock.
+            float since = Time.realtimeSinceStartup - deltaTime + 1e-4f;
             Vector2 from = _snapshots.Count > 0 ? _snapshots[0].Position : ScreenPosition;
             foreach (var snapshot in _snapshots)
             {
