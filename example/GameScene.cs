@@ -301,11 +301,12 @@ public class GameScene
         manager.cylinder = Cylinder;
         manager.cameraPivot = World;
         // Pattern i stands at 50i - 20 and is recycled once the player passes its top; obstacles by (height, high, name).
+        // The one at 117.5 stands a turn above the third hit's, within the 30 units that a revive clears.
         var layout = new[]
         {
             new[] { (15f, false, "Low"), (25f, true, "High") },
             new[] { (65f, false, "T"), (77f, true, "High") },
-            new[] { (105f, true, "High"), (125f, false, "Low") },
+            new[] { (105f, true, "High"), (117.5f, false, "Low") },
             new[] { (155f, false, "Low"), (162f, true, "High") }
         };
         for (int i = 0; i < layout.Length; i++)
