@@ -60,7 +60,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => _parameters[name] = value;
         public void SetTrigger(string name) => _parameters[name] = true;
         public void SetFloat(string name, float value) => _parameters[name] = value;
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out var v) && (bool)v;
         public float GetFloat(string name) => _parameters.TryGetValue(name, out var v) ? (float)v : 0;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { _name = _state };
     }

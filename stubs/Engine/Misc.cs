@@ -110,7 +110,6 @@ namespace UnityEngine
             File.WriteAllText(_path, JsonSerializer.Serialize(_data));
         }
 
-        public static bool HasKey(string key) => Data.ContainsKey(key);
         public static int GetInt(string key, int defaultValue = 0) =>
             Data.TryGetValue(key, out var v) && v.StartsWith("i:") ? int.Parse(v.Substring(2)) : defaultValue;
         public static void SetInt(string key, int value) => Set(key, "i:" + value);

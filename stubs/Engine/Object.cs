@@ -162,8 +162,6 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent { get => _parent; set => SetParent(value); }
-        public int childCount => _children.Count;
-        public Transform GetChild(int index) => _children[index];
 
         public void SetParent(Transform p, bool worldPositionStays = true)
         {

@@ -71,12 +71,10 @@ namespace UnityEngine.Video
         public VideoSource source;
         public string url;
 
-        public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
 
         public void Prepare()
         {
-            isPrepared = false;
             _preparing = true;
         }
 
@@ -87,7 +85,6 @@ namespace UnityEngine.Video
             if (_preparing && File.Exists(path))
             {
                 _preparing = false;
-                isPrepared = true;
                 prepareCompleted?.Invoke(this);
             }
         }
