@@ -294,6 +294,13 @@ public class MenuTests : SceneTest
         Assert.Equal(new[] { 0, 2, 1, 2, 3, 1 }, shared.triangles);
         Assert.Same(mesh, Scene.Sky.GetComponent<MeshCollider>().sharedMesh);
 
+        var bare = new GameObject("NoCollider").AddComponent<MeshFilter>();
+        bare.sharedMesh = shared;
+        bare.gameObject.AddComponent<ReverseNormals>();
+        Scene.Frames(1);
+        Assert.Empty(Host.Exceptions);
+        Assert.All(bare.sharedMesh.normals, n => Assert.Equal(new Vector3(0, 0, 1), n));
+
         Scene.Click("Start");
         GameObject fx = null;
         for (int i = 0; i < 1800 && fx == null; i++)

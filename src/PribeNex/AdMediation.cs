@@ -226,7 +226,10 @@ namespace PribeNex
                 _interstitial.Destroy();
                 _interstitial = null;
                 if (_interstitialClosedCallback != null)
+                {
                     _interstitialClosedCallback();
+                    _interstitialClosedCallback = null;
+                }
             }
             catch { }
         }

@@ -51,11 +51,13 @@ namespace SandboxVideoAds
                 if (www.error != null)
                 {
                     Debug.Log("Video ad download failed: " + setting.video_name + " (" + www.error + ")");
+                    www.Dispose();
                     continue;
                 }
 
                 Directory.CreateDirectory(Application.persistentDataPath);
                 File.WriteAllBytes(LocalPath(setting), www.bytes);
+                www.Dispose();
                 _savedIds.Add(setting.id);
                 Debug.Log("Video ad saved: " + LocalPath(setting));
                 if (setting == CurrentSetting)

@@ -61,6 +61,8 @@ namespace SandboxVideoAds
             {
                 //new video. reset
                 _adData = SandboxVideoAdManager.Instance.CurrentSetting;
+                _canvasGroup.alpha = 0;
+                _canvasGroup.interactable = false;
             }
 
             if (_adData == null)
@@ -85,8 +87,8 @@ namespace SandboxVideoAds
             {
                 _videoPlayer.url = localPath;
                 _videoPlayer.Prepare();
-                // The handler is removed in OnDisable, so each disable/enable cycle with a new
-                // path adds it only once.
+                // Removed first, so a new path while enabled adds the handler only once.
+                _videoPlayer.prepareCompleted -= PlayVideo;
                 _videoPlayer.prepareCompleted += PlayVideo;
             }
             else

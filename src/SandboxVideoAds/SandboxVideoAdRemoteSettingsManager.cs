@@ -63,6 +63,7 @@ namespace SandboxVideoAds
                 // On a failed download the callback is never invoked.
                 Debug.Log("ERROR: " + www.error);
             }
+            www.Dispose();
         }
 
         void Processjson(string jsonString)

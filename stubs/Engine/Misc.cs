@@ -191,8 +191,9 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
+        readonly System.Net.Http.HttpClient _client;
         readonly System.Threading.Tasks.Task<byte[]> _task;
         byte[] _bytes;
         string _error;
@@ -204,7 +205,7 @@ namespace UnityEngine
                 if (url.StartsWith("file://"))
                     _bytes = File.ReadAllBytes(new Uri(url).LocalPath);
                 else
-                    _task = new System.Net.Http.HttpClient().GetByteArrayAsync(url);
+                    _task = (_client = new System.Net.Http.HttpClient()).GetByteArrayAsync(url);
             }
             catch (Exception e)
             {
@@ -227,6 +228,8 @@ namespace UnityEngine
 
         public byte[] bytes => _task != null && _task.IsCompletedSuccessfully ? _task.Result : _bytes ?? new byte[0];
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
+
+        public void Dispose() => _client?.Dispose();
     }
 
     public static class JsonUtility
