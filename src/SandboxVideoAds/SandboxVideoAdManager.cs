@@ -45,19 +45,17 @@ namespace SandboxVideoAds
         {
             foreach (var setting in settings)
             {
-                WWW www = new WWW(remoteSettings.adsSettingsUrl + setting.video_name);
+                using WWW www = new WWW(remoteSettings.adsSettingsUrl + setting.video_name);
                 yield return www;
 
                 if (www.error != null)
                 {
                     Debug.Log("Video ad download failed: " + setting.video_name + " (" + www.error + ")");
-                    www.Dispose();
                     continue;
                 }
 
                 Directory.CreateDirectory(Application.persistentDataPath);
                 File.WriteAllBytes(LocalPath(setting), www.bytes);
-                www.Dispose();
                 _savedIds.Add(setting.id);
                 Debug.Log("Video ad saved: " + LocalPath(setting));
                 if (setting == CurrentSetting)
