@@ -34,7 +34,7 @@ public class GameManager : MSingleton<GameManager>
     public UiPanel_InGame inGameUI;
     public override void Awake ()
     {
-        MSingleton<AdMediation>.Instance.RemoveAds();
+        AdMediation.Instance.RemoveAds();
         base.Awake ();
         highScore = PlayerPrefs.GetInt("_highscore",0);
         // A stored level replaces the Inspector value of 1; with nothing stored the player starts
@@ -56,7 +56,7 @@ public class GameManager : MSingleton<GameManager>
 
     public void UnlockProVersion()
     {
-        MSingleton<AdMediation>.Instance.RemoveAds();
+        AdMediation.Instance.RemoveAds();
         SandboxLibrarySettings.IS_PRO = true;
         PlayerPrefs.SetInt("IS_PRO",1);
     }
@@ -85,7 +85,7 @@ public class GameManager : MSingleton<GameManager>
         _currentHeight = 0;
         _lastY = 0;
         wasReviveUsedInThisSession = false;
-        MSingleton<ThemeManager>.Instance.SetBaseTheme();
+        ThemeManager.Instance.SetBaseTheme();
         vinylButton.SetActive (false);
 
 		if(onScoreChanged != null)
@@ -109,7 +109,7 @@ public class GameManager : MSingleton<GameManager>
     public void CancelGame()
     {
         CancelInvoke ("CheckUserHeight");
-        MSingleton<ThemeManager>.Instance.SetBaseTheme();
+        ThemeManager.Instance.SetBaseTheme();
         vinylButton.SetActive (true);
 
         windFxMainModule.simulationSpeed = 0.15f;
@@ -129,9 +129,9 @@ public class GameManager : MSingleton<GameManager>
         score = 0;
 		onScoreChanged(0);
 
-        if(MSingleton<AdMediation>.Instance.IsInterstitialAvailable())
+        if(AdMediation.Instance.IsInterstitialAvailable())
         {
-            MSingleton<AdMediation>.Instance.ShowInterstitial(() => { });
+            AdMediation.Instance.ShowInterstitial(() => { });
         }
 
         
@@ -156,7 +156,7 @@ public class GameManager : MSingleton<GameManager>
     {
         // If the ad closes without a reward, the death screen from GameOver is shown again.
         this.ui.ShowEmptyPanel();
-        MSingleton<AdMediationRewardedVideoController>.Instance.Watch(OnRewardedVideoWatched, OnRewardedVideoClosed);
+        AdMediationRewardedVideoController.Instance.Watch(OnRewardedVideoWatched, OnRewardedVideoClosed);
     }
 
     void OnRewardedVideoClosed()
@@ -234,7 +234,7 @@ public class GameManager : MSingleton<GameManager>
         if (_currentHeight >= _nextLevelHeight) {
             _currentHeight = 0;
             this.currentPlayerLevel++;
-            MSingleton<SandboxAchievements>.Instance.SetAchievementProgress(currentPlayerLevel);
+            SandboxAchievements.Instance.SetAchievementProgress(currentPlayerLevel);
             PlayerPrefs.SetInt ("currentPlayerLevel", currentPlayerLevel);
             inGameUI.InitializeLevelBar (currentPlayerLevel);
             inGameUI.UpdateLevelBarProgress (0.0f);

@@ -8,7 +8,7 @@ namespace PribeNex
         {
             _rewarded = false;
             // AdMediation runs the reward handler before the closed one, so a reward suppresses the closed callback.
-            MSingleton<AdMediation>.Instance.ShowRewardBasedVideo(
+            AdMediation.Instance.ShowRewardBasedVideo(
                 onClosed: () =>
                 {
                     if (!_rewarded && onClosed != null)
