@@ -227,8 +227,7 @@ public class GameManager : MSingleton<GameManager>
         if (playerY > _lastY) {
             _currentHeight++;
             _lastY = playerY;
-            float prog = ((float)_currentHeight/(float)_nextLevelHeight);
-            inGameUI.UpdateLevelBarProgress (prog);
+            inGameUI.UpdateLevelBarProgress ((float)_currentHeight/_nextLevelHeight);
         }
 
         if (_currentHeight >= _nextLevelHeight) {

@@ -79,7 +79,7 @@ public class GameProgression : MonoBehaviour {
         _currentSesionTime = Mathf.Clamp(_currentSesionTime, 0, topSessionTime);
 
         //Update progression
-        _currentProgression = (float)_currentSesionTime / (float)topSessionTime;
+        _currentProgression = (float)_currentSesionTime / topSessionTime;
 
         UpdateProgressionObjects();
     }

@@ -63,7 +63,7 @@ public class SoundManager : MonoBehaviour
 
     void InitSoundManager() 
     {
-        AudioListener.pause = (PlayerPrefs.GetInt("soundPause", 0) == 1 ? true : false);
+        AudioListener.pause = PlayerPrefs.GetInt("soundPause", 0) == 1;
         PlayerPrefs.SetInt("soundPause", AudioListener.pause ? 1 : 0);
 
         if (!AudioListener.pause) 

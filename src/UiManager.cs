@@ -59,8 +59,6 @@ public class UiManager : MController<UiPanelType>
     {
         // SingleOrDefault throws if two panels share a type, and the result is null if none
         // matches or the type differs.
-        T res = panels.SingleOrDefault(o=>o.Type == panelType) as T;
-        
-        return res;
+        return panels.SingleOrDefault(o=>o.Type == panelType) as T;
     }
 }

@@ -127,9 +127,7 @@ namespace SandboxVideoAds
                 nextIndex = 0;
             }
 
-            var newAd = AdsList[nextIndex];
-
-            return newAd;
+            return AdsList[nextIndex];
         }
     }
 
