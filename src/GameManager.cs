@@ -27,7 +27,7 @@ public class GameManager : MSingleton<GameManager>
     public int _currentHeight;
     private int _nextLevelHeight = 40;
     private int _lastY;
-    private Transform _playerTranshorm;
+    private Transform _playerTransform;
     private Player _player;
 
     public GameObject vinylButton;
@@ -51,7 +51,7 @@ public class GameManager : MSingleton<GameManager>
 	void OnSkinChanged(GameObject skin){
 		_player = skin.GetComponent<Player> ();
 
-		_playerTranshorm = skin.transform;
+		_playerTransform = skin.transform;
 	}
 
     public void UnlockProVersion()
@@ -114,7 +114,7 @@ public class GameManager : MSingleton<GameManager>
 
         windFxMainModule.simulationSpeed = 0.15f;
 
-        this.progressionManager.RealoadGame();
+        this.progressionManager.ReloadGame();
         this.obstacleManager.CancelGame();
 
         this.ui.OnGameCanceled();
@@ -187,7 +187,7 @@ public class GameManager : MSingleton<GameManager>
         foreach (var hitCollider in hitColliders)
         {
             if(hitCollider.tag == "Obstacle"){
-                hitCollider.transform.parent.GetComponent<Obstacle>().Deacticate();
+                hitCollider.transform.parent.GetComponent<Obstacle>().Deactivate();
             }
         }
 
@@ -222,7 +222,7 @@ public class GameManager : MSingleton<GameManager>
     /// </summary>
     void CheckUserHeight()
     {
-        int playerY = (int)_playerTranshorm.position.y;
+        int playerY = (int)_playerTransform.position.y;
 
         if (playerY > _lastY) {
             _currentHeight++;

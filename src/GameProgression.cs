@@ -40,7 +40,7 @@ public class GameProgression : MonoBehaviour {
 		playerObject = skin.GetComponent<IProgressionObject>();
 	}
 
-    public void RealoadGame(){
+    public void ReloadGame(){
 
         Analytics.CustomEvent("CancelGame",new Dictionary<string,object>(){{"SessionTime",_currentSesionTime}});
         this._currentSesionTime = 0;

@@ -10,7 +10,7 @@ public class Obstacle : MonoBehaviour
         gameObject.SetActive(true);
     }
 
-    public void Deacticate()
+    public void Deactivate()
     {
         gameObject.SetActive(false);
     }

@@ -29,8 +29,8 @@ public class ObstacleManager : MonoBehaviour, IProgressionObject
         CancelGame();
     }
 
-    void OnSkinChanged(GameObject o){
-        player = o.transform;
+    void OnSkinChanged(GameObject skin){
+        player = skin.transform;
     }
 
     public void StartGame()

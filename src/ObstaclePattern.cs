@@ -21,15 +21,15 @@ public class ObstaclePattern : MonoBehaviour
         obstacles.ForEach(o=>o.Activate());
     }
 
-    public void DeacticatePattern()
+    public void DeactivatePattern()
     {
-        obstacles.ForEach(o=>o.Deacticate());
+        obstacles.ForEach(o=>o.Deactivate());
     }
 
     public void Reset()
     {
         transform.localPosition = _basePos;
-        DeacticatePattern();
+        DeactivatePattern();
     }
 
 

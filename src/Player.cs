@@ -98,14 +98,14 @@ public class Player : MonoBehaviour, IProgressionObject
         // Only the finger that started the gesture can trigger a move, and it is cleared after one
         // swipe so a long drag fires once.
         if(finger == _swipingFinger){
-            var th = LeanTouch.Instance.SwipeThreshold;
+            var swipeThreshold = LeanTouch.Instance.SwipeThreshold;
             var tapTime = LeanTouch.Instance.TapThreshold;
 
             // The delta covers only the last TapThreshold seconds, so a slow drag does not count
             // as a swipe.
             var swipeDelta = finger.GetSnapshotScreenDelta(tapTime);
 
-            if(swipeDelta.magnitude > th)
+            if(swipeDelta.magnitude > swipeThreshold)
             {
                 // Any swipe past the threshold that is not upward, including a purely sideways
                 // one, counts as a slide.
@@ -134,7 +134,7 @@ public class Player : MonoBehaviour, IProgressionObject
     public void OnGameStarted()
     {
         _playerFx.OnPlayRun();
-        inGameUI.OnGetGit(0);
+        inGameUI.OnGetHit(0);
         yPos = 3;
         _swipingFinger = null;
 
@@ -187,7 +187,7 @@ public class Player : MonoBehaviour, IProgressionObject
         if(numberOfHits < 2)
         {
             numberOfHits++;
-            inGameUI.OnGetGit(numberOfHits);
+            inGameUI.OnGetHit(numberOfHits);
             currentSlot = numberOfHits;
 
             if(TapticManager.IsSupported())
@@ -209,7 +209,7 @@ public class Player : MonoBehaviour, IProgressionObject
 
             _playerFx.OnSlideEnd();
 
-            inGameUI.OnGetGit(2);
+            inGameUI.OnGetHit(2);
 
             world.SetOffset(8);
             isKilled = true;
@@ -230,8 +230,8 @@ public class Player : MonoBehaviour, IProgressionObject
         numberOfHits = 0;
         currentSlot = 0;
         _currentPosition = slotPositions[currentSlot];
-        var num = UnityEngine.Random.Range(0,5);
-        _anim.Play("Idle_"+num, 0, 0);
+        var idleIndex = UnityEngine.Random.Range(0,5);
+        _anim.Play("Idle_"+idleIndex, 0, 0);
         isKilled = true;
         OnJumpDone();
         OnSlideDone();
@@ -266,8 +266,8 @@ public class Player : MonoBehaviour, IProgressionObject
     {
         float interval = endSpeed - startSpeed;
         
-        float _speed = startSpeed + progression*interval;
-        _anim.SetFloat("RunSpeed", _speed);
+        float speed = startSpeed + progression*interval;
+        _anim.SetFloat("RunSpeed", speed);
     }
 
     public void Slide()

@@ -10,7 +10,7 @@ public class PlayerTrigger : MonoBehaviour
         // Obstacle colliders are expected to sit on a child of the Obstacle, which is deactivated
         // so it cannot hit twice.
         if(other.tag == "Obstacle"){
-            other.transform.parent.GetComponent<Obstacle>().Deacticate();
+            other.transform.parent.GetComponent<Obstacle>().Deactivate();
             player.OnGetHit();
             // A collider named "T" spawns the blue effect, any other the red one; either effect is
             // destroyed after 3 seconds.

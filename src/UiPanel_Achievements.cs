@@ -51,17 +51,17 @@ public class UiPanel_Achievements : MView<UiPanelType>
         // Each achievement fills an equal share of the bar; with 4 achievements each is 0.25.
         float length = 1f/achCount;
         var unlocked = SandboxAchievements.Instance.GetSortedListOfCompletedAchievements();
-        int numUned = unlocked.Count;
+        int numUnlocked = unlocked.Count;
         AchievementData achD =SandboxAchievements.Instance.GetCurrentAchievement();
 
 
-        progress = numUned * length;
+        progress = numUnlocked * length;
 
         if(achD != null && !achD.isUnlocked)
         {
             int prevAchV = 0;
 
-            if(numUned > 0)
+            if(numUnlocked > 0)
                 prevAchV = unlocked[unlocked.Count-1].requiredValue;
 
             int currAchV = achD.requiredValue;

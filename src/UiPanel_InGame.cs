@@ -17,7 +17,7 @@ public class UiPanel_InGame : MView<UiPanelType>
     /// Hearts with index below the hit count turn black and the rest keep heartColor; passing 0
     /// restores them all.
     /// </summary>
-    public void OnGetGit(int totalNumberOfHits)
+    public void OnGetHit(int totalNumberOfHits)
     {
         for(int i = 0 ; i < hearts.Length; i++)
         {

@@ -29,10 +29,10 @@ public class UiSkinButton : MonoBehaviour
     void Awake()
     {
         _image = GetComponent<Image>();
-        GetComponent<Button>().onClick.AddListener(OnButtonPresed);
+        GetComponent<Button>().onClick.AddListener(OnButtonPressed);
     }
 
-    void OnButtonPresed()
+    void OnButtonPressed()
     {
         if(_isUnlocked == false)
         {
