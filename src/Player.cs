@@ -285,7 +285,7 @@ public class Player : MonoBehaviour, IProgressionObject
         if(isJumping) OnJumpDone();
 
         isSliding = true;
-        StartCoroutine("AnimateTrigger", new TriggerAnimationData(new Vector3(0,0,0), new Vector3(1,1,1)));
+        StartCoroutine("AnimateTrigger", new TriggerAnimationData(Vector3.zero, Vector3.one));
         _playerFx.OnSlideStart();
     }
 
@@ -303,7 +303,7 @@ public class Player : MonoBehaviour, IProgressionObject
 
         if(isSliding) OnSlideDone();
 
-        StartCoroutine("AnimateTrigger", new TriggerAnimationData(new Vector3(0,1,0), new Vector3(1,1,1)));
+        StartCoroutine("AnimateTrigger", new TriggerAnimationData(Vector3.up, Vector3.one));
 
     }
 
@@ -339,13 +339,13 @@ public class Player : MonoBehaviour, IProgressionObject
         while(elapsedTime < time)
         {
             _trigger.localScale = Vector3.Lerp(startScale, new Vector3(1,2,1), elapsedTime/time);
-            _trigger.localPosition = Vector3.Lerp(startPos, new Vector3(0,0,0), elapsedTime/time);
+            _trigger.localPosition = Vector3.Lerp(startPos, Vector3.zero, elapsedTime/time);
             elapsedTime += Time.deltaTime;
             yield return null;
         }
 
         _trigger.localScale = new Vector3(1,2,1);
-        _trigger.localPosition = new Vector3(0,0,0);
+        _trigger.localPosition = Vector3.zero;
 
         if(isJumping)
         {
