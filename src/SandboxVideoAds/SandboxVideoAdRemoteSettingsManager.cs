@@ -51,7 +51,7 @@ namespace SandboxVideoAds
         IEnumerator LoadSettingsProcessServer()
         {
             // The file name is appended directly, so adsSettingsUrl must end with a slash.
-            WWW www = new WWW(adsSettingsUrl + "video_settings.json");
+            using WWW www = new WWW(adsSettingsUrl + "video_settings.json");
             yield return www;
 
             if (www.error == null)
@@ -63,7 +63,6 @@ namespace SandboxVideoAds
                 // On a failed download the callback is never invoked.
                 Debug.Log("ERROR: " + www.error);
             }
-            www.Dispose();
         }
 
         void Processjson(string jsonString)
